@@ -1153,7 +1153,8 @@ private void InitializeComponent() {
             btnAcquire.Text        = "Start";
             int a = _sLastPic.LastIndexOf(".");
             string sExt = _sLastPic.Substring(a, _sLastPic.Length - a);
-            // From here _sLastPic holds the path without its extension.
+            // Until the end _sLastPic holds the path without its extension; then it names the
+            // file on show again, under its new name if it was renamed.
             _sLastPic = _sLastPic.Substring(0,a);
             string sNewDir = GetNewName(_sLastPic);
             if (sNewDir.Length > 0)
@@ -1163,13 +1164,16 @@ private void InitializeComponent() {
                 if (File.Exists(sNewDir + sExt))
                 {
                     MessageBox.Show("Already on file");
+                    _sLastPic += sExt;
                     return;
                 }
                 if (File.Exists(_sLastPic + sExt))
                 {
                     File.Move(_sLastPic + sExt, sNewDir + sExt);
+                    _sLastPic = sNewDir;
                 }
             }
+            _sLastPic += sExt;
 
         }
 
