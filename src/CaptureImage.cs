@@ -443,8 +443,8 @@ private void InitializeComponent() {
             randomGenerator = new Random();
             aPrevPics.Clear();
             this.Text = "Image Grab   F1 - help";
-            // Very short arguments are treated as no file given. The path needs a backslash,
-            // because the folder is cut at the last one.
+            // Very short arguments are treated as no file given. The path needs a directory
+            // separator, because the folder is cut at the last one.
             if (sOpenImage.Length > 2)
             {
                 // This repeats the open-from-disk steps for the file named on the command line.
@@ -466,7 +466,7 @@ private void InitializeComponent() {
                 this.Height = m_myImage.Height + pctImage.Top + _nHeigthAdj;
                 this.Width = m_myImage.Width + _nWidthAdj;
                 this.Text = sOpenImage + " " + m_myImage.Width.ToString() + " x " + m_myImage.Height.ToString();
-                int a = sOpenImage.LastIndexOf("\\");
+                int a = sOpenImage.LastIndexOf(Path.DirectorySeparatorChar);
                 _strOpenPicsLocation = sOpenImage.Substring(0,a);
                 _bDontUpdateIdeal = false;
            }
@@ -598,7 +598,7 @@ private void InitializeComponent() {
             }
 
             OpenFileDialog orgDlg = new OpenFileDialog();
-			orgDlg.Filter = "Image Files(*.BMP;*.JPG;*.GIF)|*.BMP;*.JPG;*.GIF"; // Make Image Filter
+			orgDlg.Filter = "Image Files(*.BMP;*.JPG;*.GIF)|*.BMP;*.JPG;*.GIF;*.bmp;*.jpg;*.gif"; // Make Image Filter
             if (orgDlg.ShowDialog() == DialogResult.OK) 
             {
                 m_bHaveImage = true;
@@ -619,7 +619,7 @@ private void InitializeComponent() {
                 this.Width = m_myImage.Width + _nWidthAdj;
                 this.Text = orgDlg.FileName + " " + m_myImage.Width.ToString() + " x " + m_myImage.Height.ToString();
                 // The folder is kept for Next, Prev and the slide show folder dialog.
-                int a = orgDlg.FileName.LastIndexOf("\\");
+                int a = orgDlg.FileName.LastIndexOf(Path.DirectorySeparatorChar);
                 _strOpenPicsLocation = orgDlg.FileName.Substring(0,a);
                 _bDontUpdateIdeal = false;
            }
@@ -798,6 +798,7 @@ private void InitializeComponent() {
             tbAnnotation.Top = ptm.Y - nTop;
             tbAnnotation.Left = ptm.X - (nLeft + 6);
             tbAnnotation.Visible = true;
+            tbAnnotation.BringToFront();
             tbAnnotation.Focus();
         }
         private void btnPrint_Click(object sender, System.EventArgs e)
@@ -848,7 +849,7 @@ private void InitializeComponent() {
                         // The viewer moves to the next picture first, so the file being removed is
                         // no longer the one on show.
                         GoPictures("");
-                        int a = sFileName.LastIndexOf("\\");
+                        int a = sFileName.LastIndexOf(Path.DirectorySeparatorChar);
                         a++;
                         sFileName =  sFileName.Substring(a, sFileName.Length - a);
                         // File.Copy fails if a file of that name is already in the recycle folder.
@@ -1046,7 +1047,7 @@ private void InitializeComponent() {
             pctImage.Image = img2;
             pctImage.Invalidate();
             
-            int nIndexOfSlash = _sLastPic.LastIndexOf("\\");
+            int nIndexOfSlash = _sLastPic.LastIndexOf(Path.DirectorySeparatorChar);
             // The slide show title shows the full path; otherwise only the file name is shown.
             if (_bInSlideShowMode) 
                 this.Text = _sLastPic;
@@ -1159,7 +1160,7 @@ private void InitializeComponent() {
             string sNewDir = GetNewName(_sLastPic);
             if (sNewDir.Length > 0)
             {
-                a = _sLastPic.LastIndexOf("\\");
+                a = _sLastPic.LastIndexOf(Path.DirectorySeparatorChar);
                 sNewDir =  _sLastPic.Substring(0,a + 1) + sNewDir;
                 if (File.Exists(sNewDir + sExt))
                 {
@@ -1179,7 +1180,7 @@ private void InitializeComponent() {
 
         private string GetNewName(string sLastPic)
         {
-            int a = sLastPic.LastIndexOf("\\");
+            int a = sLastPic.LastIndexOf(Path.DirectorySeparatorChar);
             FileNameNS.FileName dlgFileName = new FileNameNS.FileName();
             dlgFileName.lblOldName.Text = _sLastPic.Substring(a + 1, _sLastPic.Length - (a + 1));
             dlgFileName.ShowDialog();
@@ -1379,7 +1380,7 @@ private void InitializeComponent() {
                     SSTimer.Enabled = true;
                     // The file is loaded again only to show its size in the title.
                     Image img = new System.Drawing.Bitmap(Image.FromFile(_sLastPic));
-                    int a = _sLastPic.LastIndexOf("\\");
+                    int a = _sLastPic.LastIndexOf(Path.DirectorySeparatorChar);
                     this.Text = _sLastPic.Substring(a + 1, _sLastPic.Length - (a + 1)) + " " + img.Width.ToString() + " x " + img.Height.ToString();
                 }
                 return;
