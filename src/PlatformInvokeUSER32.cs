@@ -9,17 +9,15 @@ namespace CaptureScreen
     /// </summary>
     public class PlatformInvokeUSER32
     {
-        public const int SM_CXSCREEN = 0;
-        public const int SM_CYSCREEN = 1;
-
         /// <summary>
-        /// SM_CXSCREEN gives the primary screen width, SM_CYSCREEN its height; anything else 0.
+        /// 0 (SM_CXSCREEN) gives the primary screen width, 1 (SM_CYSCREEN) its height; anything
+        /// else 0.
         /// </summary>
         public static int GetSystemMetrics(int nIndex)
         {
-            if (nIndex == SM_CXSCREEN)
+            if (nIndex == 0)
                 return Screen.PrimaryScreen.Bounds.Width;
-            if (nIndex == SM_CYSCREEN)
+            if (nIndex == 1)
                 return Screen.PrimaryScreen.Bounds.Height;
             return 0;
         }
