@@ -452,7 +452,10 @@ private void InitializeComponent() {
 
                 _sLastPic = sOpenImage;
                 _nLastPic = 0;
-                m_myImage = new System.Drawing.Bitmap(Image.FromFile(_sLastPic));
+                // The loaded file is disposed once copied, so it is not kept locked.
+                Image imgFile = Image.FromFile(_sLastPic);
+                m_myImage = new System.Drawing.Bitmap(imgFile);
+                imgFile.Dispose();
                 aPrevPics.Add(_sLastPic);
                 // Past 20 entries the two oldest go, so the history drops back to 19.
                 if (aPrevPics.Count > 20)
@@ -606,8 +609,10 @@ private void InitializeComponent() {
                 _sLastPic = orgDlg.FileName;
                 _nLastPic = 0;
                 // The loaded image is copied into a new Bitmap, which becomes the image drawn on
-                // and printed.
-                m_myImage = new System.Drawing.Bitmap(Image.FromFile(_sLastPic));
+                // and printed; the loaded one is disposed, so the file is not kept locked.
+                Image imgFile = Image.FromFile(_sLastPic);
+                m_myImage = new System.Drawing.Bitmap(imgFile);
+                imgFile.Dispose();
                 aPrevPics.Add(_sLastPic);
                 if (aPrevPics.Count > 20)
                 {
@@ -767,6 +772,7 @@ private void InitializeComponent() {
                 if (bWidePen) 
                 {
                     // F3 switches to a wide, half-transparent highlighter pen.
+                    pen.Dispose();
                     pen = new Pen(Color.FromArgb (90, 206, 29, 224), 14);
                 }
                 // A line is drawn only once a previous point exists. The +6 and +28 offsets turn
@@ -776,6 +782,7 @@ private void InitializeComponent() {
                     gmm.DrawLine (pen, m_nOldX, m_nOldY, ptm.X - (nLeft + 6), ptm.Y - (nTop + 28));
                 }
                 gmm.Dispose();
+                pen.Dispose();
                 pctImage.Image = m_myImage;
                 pctImage.Invalidate();
             }
@@ -998,9 +1005,11 @@ private void InitializeComponent() {
             }
 
             // img2 is scaled for display, while m_myImage stays full size for drawing, saving and
-            // printing.
-            Image img2 = new System.Drawing.Bitmap(Image.FromFile(_sLastPic));
-            m_myImage  = new System.Drawing.Bitmap(Image.FromFile(_sLastPic));
+            // printing. The file is read once and disposed, so it is not kept locked.
+            Image imgFile = Image.FromFile(_sLastPic);
+            Image img2 = new System.Drawing.Bitmap(imgFile);
+            m_myImage  = new System.Drawing.Bitmap(imgFile);
+            imgFile.Dispose();
             // Backward steps are not added to the history, so repeated Prev presses keep walking
             // back.
             if (_bDoPrevious)
@@ -1379,9 +1388,10 @@ private void InitializeComponent() {
                 {
                     SSTimer.Enabled = true;
                     // The file is loaded again only to show its size in the title.
-                    Image img = new System.Drawing.Bitmap(Image.FromFile(_sLastPic));
+                    Image img = Image.FromFile(_sLastPic);
                     int a = _sLastPic.LastIndexOf(Path.DirectorySeparatorChar);
                     this.Text = _sLastPic.Substring(a + 1, _sLastPic.Length - (a + 1)) + " " + img.Width.ToString() + " x " + img.Height.ToString();
+                    img.Dispose();
                 }
                 return;
             }
@@ -1435,6 +1445,7 @@ private void InitializeComponent() {
                     nMaxWidth=nThisWidth;
                 }
             }
+            g.Dispose();
             tbAnnotation.Width = nMaxWidth;
             tbAnnotation.Height = 20 * split.Length;
         }
