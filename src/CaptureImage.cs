@@ -443,13 +443,14 @@ private void InitializeComponent() {
             randomGenerator = new Random();
             aPrevPics.Clear();
             this.Text = "Image Grab   F1 - help";
-            // Very short arguments are treated as no file given. The path needs a directory
-            // separator, because the folder is cut at the last one.
+            // Very short arguments are treated as no file given. A relative path is made full
+            // first, because the folder is cut at the last directory separator.
             if (sOpenImage.Length > 2)
             {
                 // This repeats the open-from-disk steps for the file named on the command line.
                 m_bHaveImage = true;
 
+                sOpenImage = Path.GetFullPath(sOpenImage);
                 _sLastPic = sOpenImage;
                 _nLastPic = 0;
                 // The loaded file is disposed once copied, so it is not kept locked.
@@ -636,7 +637,10 @@ private void InitializeComponent() {
             if (_bInSlideShowMode)
             {
                 SSTimer.Interval += 1500;
-                this.Text = (SSTimer.Interval / 1000).ToString() + " " + m_myImage.Width.ToString() + " x " + m_myImage.Height.ToString();
+                this.Text = (SSTimer.Interval / 1000).ToString();
+                // A show over folders with no pictures has none to give the size of.
+                if (m_bHaveImage)
+                    this.Text += " " + m_myImage.Width.ToString() + " x " + m_myImage.Height.ToString();
                 return;
             }
 
@@ -810,6 +814,7 @@ private void InitializeComponent() {
         }
         private void btnPrint_Click(object sender, System.EventArgs e)
         {
+            if (!m_bHaveImage) return;
             PrintDocument pd = new PrintDocument();
             pd.PrintPage += new PrintPageEventHandler(pd_PrintPage);
             PageSetupDialog pgs = new PageSetupDialog();
@@ -913,6 +918,7 @@ private void InitializeComponent() {
             }
             if (!bFolderSelected)
             {
+                SetNormalState();
                 return;
             }
             if ( aSlideShowDirectories.Count < 1)
@@ -1010,6 +1016,7 @@ private void InitializeComponent() {
             Image img2 = new System.Drawing.Bitmap(imgFile);
             m_myImage  = new System.Drawing.Bitmap(imgFile);
             imgFile.Dispose();
+            m_bHaveImage = true;
             // Backward steps are not added to the history, so repeated Prev presses keep walking
             // back.
             if (_bDoPrevious)
@@ -1301,6 +1308,12 @@ private void InitializeComponent() {
             while (!File.Exists(sLast))
             {
                 aPrevPics.Remove(sLast);
+                // With no earlier file left, it steps backward through the folder instead.
+                if (aPrevPics.Count == 0)
+                {
+                    btnPrev_Click(sender, e);
+                    return;
+                }
                 sLast = (string)aPrevPics[aPrevPics.Count - 1];
             }
             // GoPictures adds this path back, so it is removed here to avoid a duplicate entry.
@@ -1387,7 +1400,8 @@ private void InitializeComponent() {
                 else
                 {
                     SSTimer.Enabled = true;
-                    // The file is loaded again only to show its size in the title.
+                    // The file, if any, is loaded again only to show its size in the title.
+                    if (!File.Exists(_sLastPic)) return;
                     Image img = Image.FromFile(_sLastPic);
                     int a = _sLastPic.LastIndexOf(Path.DirectorySeparatorChar);
                     this.Text = _sLastPic.Substring(a + 1, _sLastPic.Length - (a + 1)) + " " + img.Width.ToString() + " x " + img.Height.ToString();

@@ -198,6 +198,11 @@ namespace CaptureImageTests
             Assert.AreEqual(Pic("a.jpg") + " 300 x 200", m_Form.Text);
             Assert.AreEqual(new Size(300 + 8, 200 + 24 + 28), m_Form.Size);
             Assert.AreEqual(m_sDir, Get("_strOpenPicsLocation"));
+            m_Form.Dispose();
+            Environment.CurrentDirectory = m_sDir;
+            Start("a.jpg");
+            Assert.AreEqual(Pic("a.jpg") + " 300 x 200", m_Form.Text);
+            Assert.AreEqual(m_sDir, Get("_strOpenPicsLocation"));
         }
 
         [Test]
@@ -370,6 +375,9 @@ namespace CaptureImageTests
         [Test]
         public void Print_OrientationByShapeAndWholeImageOnPage()
         {
+            Start("");
+            Click("btnPrint_Click");
+            m_Form.Dispose();
             Start(Pic("a.jpg"));
             bool bPortrait = false, bLandscape = false;
             Answer(delegate(Form f)
@@ -432,6 +440,15 @@ namespace CaptureImageTests
             }
             string sNext = After("a.jpg", 1), sLast = After("a.jpg", 2);
             Assert.AreEqual(sLast + " a.jpg " + sNext + " " + sLast + " " + sNext + " a.jpg ", sTitles);
+            // With every earlier file deleted, Prev steps back through the folder.
+            m_Form.Dispose();
+            Start(Pic("a.jpg"));
+            Key(Keys.Right);
+            Key(Keys.Right);
+            File.Delete(Pic("a.jpg"));
+            File.Delete(Pic(sNext));
+            Key(Keys.Left);
+            Assert.AreEqual(sLast, m_Form.Text);
         }
 
         [Test]
@@ -467,6 +484,27 @@ namespace CaptureImageTests
             Click("btnSlideShow_Click");
             Assert.IsFalse(timer.Enabled);
             Assert.AreEqual("&Grab Open SS Full", Ctl("btnAcquire").Text + " " + Ctl("btnGetFromDisk").Text + " " + Ctl("btnSlideShow").Text + " " + Ctl("btnFull").Text);
+        }
+
+        [Test]
+        public void SlideShow_CancelledEmptyOrWithNoImageOpenedFirst()
+        {
+            Start("");
+            Key(Keys.F11);
+            Answer(delegate(Form f) { Press(f, "Cancel"); });
+            Click("btnSlideShow_Click");
+            Assert.AreEqual("&Grab Open SS", Ctl("btnAcquire").Text + " " + Ctl("btnGetFromDisk").Text + " " + Ctl("btnSlideShow").Text);
+            Set("_strOpenPicsLocation", Directory.CreateDirectory(Pic("empty")).FullName);
+            Answer(delegate(Form f) { Press(f, "OK"); }, delegate(Form f) { Press(f, "Cancel"); });
+            Click("btnSlideShow_Click");
+            Key(Keys.F5);
+            Assert.AreEqual("16", m_Form.Text);
+            Click("btnSlideShow_Click");
+            Set("_strOpenPicsLocation", m_sDir);
+            Answer(delegate(Form f) { Press(f, "OK"); }, delegate(Form f) { Press(f, "Cancel"); });
+            Click("btnSlideShow_Click");
+            m_Form.Size = new Size(200, 160);
+            Assert.LessOrEqual(((PictureBox)Ctl("pctImage")).Image.Width, Ctl("pctImage").Width);
         }
 
         private void Rename(params Action<Form>[] answers)
