@@ -539,15 +539,14 @@ private void InitializeComponent() {
             {
                 if (bWholeImage)
                 {
-                    // This value is passed as the left coordinate and the next as the top; the
-                    // constants offset from the window corner to the picture area.
-                    int nTop = this.Left + 9;
-                    int nLeft = this.Top + 56;
+                    // The constants offset from the window corner to the picture area.
+                    int nLeft = this.Left + 9;
+                    int nTop = this.Top + 56;
                     int nWidth = pctImage.Width;
                     int nHeigth = pctImage.Height;
                     bmpMain = GetRetangle.GetDesktopImage(
-                                        nTop,  // start left
-                                        nLeft,      // start top
+                                        nLeft,  // start left
+                                        nTop,      // start top
                                         nWidth,      // width
                                         nHeigth);     // Heigth
                     m_myImage = bmpMain;
