@@ -496,24 +496,24 @@ private void InitializeComponent() {
 			Image.GetThumbnailImageAbort myCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
             int nHeigth = m_myImage.Height;
             int nWidth = m_myImage.Width;
-            decimal nHRatio, nWRatio, numIter;
+            decimal nOldSize, nNewSize, numIter;
             if (nHeigth > pctImage.Height) // then make it smaller
             { 
-                nHRatio = (decimal) nHeigth;
-                nWRatio = (decimal) pctImage.Height;
+                nOldSize = (decimal) nHeigth;
+                nNewSize = (decimal) pctImage.Height;
                 // A box less than one pixel high would divide by zero or produce an empty
                 // thumbnail, so nothing is drawn.
-                if (nWRatio < 1) return;
-                numIter = nHRatio / nWRatio; // how many iterations to get where we need
+                if (nNewSize < 1) return;
+                numIter = nOldSize / nNewSize; // how many iterations to get where we need
                 nHeigth = pctImage.Height;
                 nWidth = (int) ((decimal) m_myImage.Width / numIter);
             }
             if (nWidth > pctImage.Width) // then make it smaller
             { 
-                nHRatio = (decimal) nWidth;
-                nWRatio = (decimal) pctImage.Width;
-                if (nWRatio < 1) return;
-                numIter = nHRatio / nWRatio; // how many iterations to get where we need
+                nOldSize = (decimal) nWidth;
+                nNewSize = (decimal) pctImage.Width;
+                if (nNewSize < 1) return;
+                numIter = nOldSize / nNewSize; // how many iterations to get where we need
                 nWidth = pctImage.Width;
                 nHeigth = (int)((decimal)nHeigth / numIter);
             }
