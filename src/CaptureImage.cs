@@ -778,11 +778,11 @@ private void InitializeComponent() {
                     pen.Dispose();
                     pen = new Pen(Color.FromArgb (90, 206, 29, 224), 14);
                 }
-                // A line is drawn only once a previous point exists. The +6 and +28 offsets turn
-                // screen coordinates into image coordinates for this window frame.
+                // A line is drawn only once a previous point exists. The +6 and _nHeigthAdj offsets
+                // turn screen coordinates into image coordinates for this window frame.
                 if ((0 != m_nOldX) || (0 != m_nOldY))
                 {
-                    gmm.DrawLine (pen, m_nOldX, m_nOldY, ptm.X - (nLeft + 6), ptm.Y - (nTop + 28));
+                    gmm.DrawLine (pen, m_nOldX, m_nOldY, ptm.X - (nLeft + 6), ptm.Y - (nTop + _nHeigthAdj));
                 }
                 gmm.Dispose();
                 pen.Dispose();
@@ -792,7 +792,7 @@ private void InitializeComponent() {
             // The point is updated even outside the picture, so a line resumes from the last
             // position when the mouse comes back in.
             m_nOldX = ptm.X - (nLeft + 6);
-            m_nOldY = ptm.Y - (nTop + 28);
+            m_nOldY = ptm.Y - (nTop + _nHeigthAdj);
             this.Text = pctImage.Image.Width.ToString() + " x " + pctImage.Image.Height.ToString();
         }
 
