@@ -1172,12 +1172,12 @@ private void InitializeComponent() {
             // Until the end _sLastPic holds the path without its extension; then it names the
             // file on show again, under its new name if it was renamed.
             _sLastPic = _sLastPic.Substring(0,a);
-            string sNewDir = GetNewName(_sLastPic);
-            if (sNewDir.Length > 0)
+            string sNewName = GetNewName(_sLastPic);
+            if (sNewName.Length > 0)
             {
                 a = _sLastPic.LastIndexOf(Path.DirectorySeparatorChar);
-                sNewDir =  _sLastPic.Substring(0,a + 1) + sNewDir;
-                if (File.Exists(sNewDir + sExt))
+                sNewName =  _sLastPic.Substring(0,a + 1) + sNewName;
+                if (File.Exists(sNewName + sExt))
                 {
                     MessageBox.Show("Already on file");
                     _sLastPic += sExt;
@@ -1185,8 +1185,8 @@ private void InitializeComponent() {
                 }
                 if (File.Exists(_sLastPic + sExt))
                 {
-                    File.Move(_sLastPic + sExt, sNewDir + sExt);
-                    _sLastPic = sNewDir;
+                    File.Move(_sLastPic + sExt, sNewName + sExt);
+                    _sLastPic = sNewName;
                 }
             }
             _sLastPic += sExt;
